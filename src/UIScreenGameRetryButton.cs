@@ -1,0 +1,34 @@
+using Belvolix.ExternalServices;
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+
+/// <summary>
+/// Retry button shown after a finish that left the level unfinished; clicking re-shows the same
+/// level.
+/// </summary>
+public class UIScreenGameRetryButton : ViewBehaviour
+{
+
+	// Use this for initialization
+	void Start()
+	{
+		SetActive(false);
+	}
+
+	private void OnLevelShow()
+	{
+		SetActive(false);
+	}
+	private void OnLevelFinished()
+	{
+		if (!_model.GameModel.GetLevel(_viewModel.LevelId).IsFinished)
+			SetActive(true);
+	}
+
+	public void OnClick()
+	{
+		SetActive(false);
+		_viewModel.ShowLevel(_viewModel.LevelId, true);
+	}
+}
