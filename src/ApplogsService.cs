@@ -30,7 +30,7 @@ public class ApplogsService : MonoBehaviour
         }
     }    
 
-    public void Log(string logString, string stackTrace, LogType type)
+    public void Log(string logString, string stackTrace, LogType type = LogType.Warning)
     {
         if (!_enabled) return;
         HandleLog(logString, stackTrace, type);

@@ -200,7 +200,7 @@ public class LevelControllerAuto : LevelController
                 }
 
                 // Order 0 gets no star or miss text, which suggests it is the start point.
-                if (data.OrderTo > 0)
+                if (data.OrderTo > 0 && _levelBehaviour.GetLevelPointBehaviour(data.OrderTo) != null)
                 {
                     var levelPoint = _levelBehaviour.GetLevelPointBehaviour(data.OrderTo);
                     levelPoint.StarOn.gameObject.SetActive(data.Hit);
@@ -229,6 +229,10 @@ public class LevelControllerAuto : LevelController
 
     protected virtual void OnLoopFinished()
     {
+        if (_viewModel.ActionLevelAutoplayContourLoop != null)
+        {
+            _viewModel.ActionLevelAutoplayContourLoop();
+        }
     }
 
     public override void Tap()
@@ -246,10 +250,6 @@ public class LevelControllerAuto : LevelController
                 {
                     _levelBehaviour.transform.DOKill();
                 }
-                _levelBehaviour.AddController<LevelControllerManualGame>();
-                // Calls AddController a second time to get the controller and start it; this
-                // depends on AddController returning the existing instance rather than adding
-                // another.
                 _levelBehaviour.AddController<LevelControllerManualGame>().StartGame();
             }
         }

@@ -41,6 +41,8 @@ public class LevelControllerManual : LevelController
         // One fewer than the tappable points, which suggests the start point is never tapped.
         LevelProgressData.TotalTaps = _levelBehaviour.LevelViewData.GetTappablePoints() - 1;
 
+        // A new attempt begins here, so the player layer drops the shapes of any earlier one.
+        _levelBehaviour.ClearPlayerShapes();
         _levelBehaviour.CreatePlayerShape();
 
         // Must run before the player point is placed, since the position and facing below read
@@ -120,6 +122,13 @@ public class LevelControllerManual : LevelController
             }
         }
 
+        // A tap before the dot reached a skip point passes the skip points first, each with a zero offset.
+        while (_nextPoint != _nextTappablePoint)
+        {
+            LevelProgressData.UserPointsDiff.Add(Vector2.zero);
+            SetNextPoints(false);
+        }
+
         Vector3 nextViewPoint = _levelBehaviour.LevelViewData.GetWorldPos(_nextTappablePoint.position, _levelBehaviour.Camera);
         float distance = Mathf.Abs(Vector3.Distance(_levelBehaviour.CurrentPlayerPoint.transform.position, nextViewPoint));
         bool isMiss = false;
@@ -181,7 +190,7 @@ public class LevelControllerManual : LevelController
         if (_nextPoint != null)
         {
             LevelViewDataPoint prevPoint = _levelBehaviour.LevelViewData.GetPrevPoint(_nextPoint);
-            _levelBehaviour.TweenPoint(_nextPoint.order, prevPoint != null ? prevPoint.order : -1);
+            _levelBehaviour.TweenPoint(_nextTappablePoint.order, prevPoint != null ? prevPoint.order : -1);
         }
 
         _levelBehaviour.CreatePlayerShape();
@@ -280,7 +289,7 @@ public class LevelControllerManual : LevelController
 
         // Skip points are passed automatically without a tap and count as a zero-offset hit,
         // keeping UserPointsDiff aligned with the points.
-        if (_nextPoint.skipPoint == true && distance <= 0.05f)
+        if (_nextPoint.skipPoint == true && Vector3.Distance(_levelBehaviour.CurrentPlayerPoint.transform.position, _levelBehaviour.LevelViewData.GetWorldPos(_nextPoint.position, _levelBehaviour.Camera)) <= 0.05f)
         {
             _levelBehaviour.CurrentPlayerPoint.transform.position = _levelBehaviour.LevelViewData.GetWorldPos(_nextPoint.position, _levelBehaviour.Camera);
             _levelBehaviour.DrawShape(_levelBehaviour.CurrentPlayerShape, _shapeStartPos, _levelBehaviour.CurrentPlayerPoint.transform.position);
@@ -307,7 +316,7 @@ public class LevelControllerManual : LevelController
             _speedKoef = _tutorialSpeed;
         }
 
-        _levelBehaviour.GetLevelPointBehaviour(_nextPoint.order).SetDistance(distance);
+        _levelBehaviour.GetLevelPointBehaviour(_nextTappablePoint.order).SetDistance(distance);
 
         // A zero factor falls back to 1 so the dot never stops, e.g. LevelSpeed 2 at 60 fps moves
         // about 0.033 per frame.

@@ -21,7 +21,7 @@ public class LevelControllerManualGame : LevelControllerManual
         List<LevelDataPoint> targetsDataPoints = new List<LevelDataPoint>();
         foreach (var diffPoint in LevelProgressData.UserPointsDiff)
         {
-            targetsDataPoints.Add(new LevelDataPoint() { x = diffPoint.x, y = diffPoint.y });
+            targetsDataPoints.Add(new LevelDataPoint() { x = (int)diffPoint.x, y = (int)diffPoint.y });
         }
 
         // The score is saved after every tap, so a run that is cut short still keeps any
@@ -69,7 +69,7 @@ public class LevelControllerManualGame : LevelControllerManual
         List<LevelDataPoint> targetsDataPoints = new List<LevelDataPoint>();
         foreach (var diffPoint in LevelProgressData.UserPointsDiff)
         {
-            targetsDataPoints.Add(new LevelDataPoint() { x = diffPoint.x, y = diffPoint.y });
+            targetsDataPoints.Add(new LevelDataPoint() { x = (int)diffPoint.x, y = (int)diffPoint.y });
         }
 
         _model.CommandSetScoreIfGreater(_levelId, LevelProgressData.Score, targetsDataPoints);

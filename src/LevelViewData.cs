@@ -292,9 +292,7 @@ public class LevelViewData : ScriptableObject
 
             foreach (var point in data.Points)
             {
-                // IndexOf returns the first equal entry, so two identical coordinates both get the
-                // first one's index as their order.
-                var pointIndex = data.Points.IndexOf(point);
+                var pointIndex = LevelPoints.Count;
 
                 var pointData = CreatePoint();
 

@@ -3,8 +3,6 @@ using Belvolix;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Belvolix.UI.MainMenu;
-using Belvolix.Utility;
 using ViewModel = Belvolix.MakeShapes.ViewModel.ViewModel;
 
 /**
@@ -70,6 +68,7 @@ public class UILevelListLevel : ViewBehaviour
 
     void OnVideoLoadedChanged()
     {
+        RefreshVideoIcon();
     }
 
     public void DrawUnlockAnimation(System.Action finished)

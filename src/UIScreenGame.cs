@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Belvolix;
-using Belvolix.CommonLib.ExternalServices;
 using Belvolix.Core;
 using Belvolix.MakeShapes.ViewModel;
 using UnityEngine;

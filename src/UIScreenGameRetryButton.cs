@@ -1,4 +1,3 @@
-using Belvolix.ExternalServices;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
@@ -14,6 +13,9 @@ public class UIScreenGameRetryButton : ViewBehaviour
 	void Start()
 	{
 		SetActive(false);
+		_viewModel.ActionLevelShow += OnLevelShow;
+		_viewModel.ActionLevelStart += OnLevelShow;
+		_viewModel.ActionLevelFinished += OnLevelFinished;
 	}
 
 	private void OnLevelShow()

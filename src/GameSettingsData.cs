@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public struct GameSettingsData
+{
+	public ExternalServicesData ExternalServicesData;
+}
