@@ -215,7 +215,7 @@ namespace Belvolix.Model
         public void CommandSetScoreIfGreater(int levelId, float score, List<LevelDataPoint> points)
         {
             var level = FindLevel(levelId);
-            if (level == null || score <= level.Score)
+            if (level == null || score < level.Score)
             {
                 return;
             }
