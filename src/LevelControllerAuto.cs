@@ -250,6 +250,7 @@ public class LevelControllerAuto : LevelController
                 {
                     _levelBehaviour.transform.DOKill();
                 }
+                _levelBehaviour.HidePointsExceptFirst();
                 _levelBehaviour.AddController<LevelControllerManualGame>().StartGame();
             }
         }

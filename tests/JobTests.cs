@@ -147,12 +147,14 @@ public class JobTests
         session.Execute("level 2");
         session.Execute("wait 10.2");
         Assert.Contains("CoinsText \"+40\"", session.Screen());
+        session.Execute("wait 6");
 
         session.Execute("tap");
 
         Assert.Equal(State.Playing, Play.Manual.LevelState);
         Assert.Empty(Play.Manual.LevelProgressData.UserPointsDiff);
         Assert.Single(Play.Level.PlayerShapes);
+        Assert.DoesNotContain("point 1 (790,1210) star", session.Screen());
         Assert.Equal(0.67f, Game.GetLevel(2).Score);
     }
 
