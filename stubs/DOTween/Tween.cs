@@ -9,9 +9,7 @@ namespace DG.Tweening
     public enum Ease
     {
         Linear,
-        InQuad,
-        OutQuad,
-        InOutQuad
+        OutQuad
     }
 
     public enum LoopType
@@ -89,17 +87,7 @@ namespace DG.Tweening
         private float Progress(int loop, float time)
         {
             var x = LoopType == LoopType.Yoyo && loop % 2 == 1 ? 1f - time : time;
-            switch (Ease)
-            {
-                case Ease.InQuad:
-                    return x * x;
-                case Ease.OutQuad:
-                    return x * (2f - x);
-                case Ease.InOutQuad:
-                    return x < 0.5f ? 2f * x * x : 1f - 2f * (1f - x) * (1f - x);
-                default:
-                    return x;
-            }
+            return Ease == Ease.OutQuad ? x * (2f - x) : x;
         }
 
         private bool Set(float progress)

@@ -163,7 +163,7 @@ namespace GoogleMobileAds.Api
         public void Show()
         {
             Present(() => OnAdStarted?.Invoke(this, EventArgs.Empty),
-                () => OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 1 }));
+                () => OnAdRewarded?.Invoke(this, new Reward()));
         }
     }
 

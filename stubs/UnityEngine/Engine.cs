@@ -266,15 +266,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            foreach (var coroutine in _coroutines.Where(c => c.Owner == owner))
-            {
-                coroutine.Done = true;
-            }
-            _coroutines.RemoveAll(c => c.Done);
-        }
-
         private static void MoveNext(Coroutine coroutine)
         {
             try

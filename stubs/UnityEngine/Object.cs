@@ -65,11 +65,6 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target)
         {
         }
-
-        public static T FindObjectOfType<T>() where T : Component
-        {
-            return Engine.Roots.SelectMany(r => r.GetComponentsInChildren<T>()).FirstOrDefault();
-        }
     }
 
     public sealed class GameObject : Object
@@ -229,11 +224,6 @@ namespace UnityEngine
         {
             return Engine.StartCoroutine(this, routine);
         }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this);
-        }
     }
 
     public class ScriptableObject : Object
@@ -299,14 +289,7 @@ namespace UnityEngine
             set { rotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return _localRotation.eulerAngles; }
-            set { _localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
 
         public Vector3 up
         {

@@ -20,17 +20,13 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        LinuxPlayer,
         IPhonePlayer,
         Android
     }
 
     public enum OperatingSystemFamily
     {
-        Other,
-        MacOSX,
-        Windows,
-        Linux
+        Other
     }
 
     public static class Application
@@ -243,16 +239,8 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
         }
     }
 
@@ -275,8 +263,6 @@ namespace UnityEngine
     {
         MouseDown,
         MouseUp,
-        MouseMove,
-        MouseDrag,
         MouseEnterWindow,
         MouseLeaveWindow
     }

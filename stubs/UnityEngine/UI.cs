@@ -30,16 +30,11 @@ namespace UnityEngine.Events
             return copy;
         }
 
-        public void RemoveAllListeners()
-        {
-            _listeners.Clear();
-        }
     }
 
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { _listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { _listeners.Remove(call); }
 
         public void Invoke()
         {
@@ -53,7 +48,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { _listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { _listeners.Remove(call); }
 
         public void Invoke(T0 arg0)
         {
@@ -120,12 +114,6 @@ namespace TMPro
     public class TMP_Text : UnityEngine.UI.MaskableGraphic
     {
         public string text;
-
-        public float alpha
-        {
-            get { return color.a; }
-            set { color.a = value; }
-        }
     }
 
     public class TextMeshProUGUI : TMP_Text
