@@ -237,12 +237,13 @@ public class JobTests
         session.Execute("debug console");
         Assert.Contains("OnScreenConsole", session.Screen());
         session.Execute("debug reset");
-        session.Execute("wait 0.1");
+        var screen = session.Screen();
 
         Assert.False(File.Exists(save));
         Assert.Null(Game.GetLevel(1));
-        Assert.Contains("TotalStars \"0\"", session.Screen());
-        Assert.Contains("LockPrice \"2\"", session.Screen());
+        Assert.Contains("TotalStars \"0\"", screen);
+        Assert.Contains("LockPrice \"2\"", screen);
+        Assert.Single(screen.Split('\n'), line => line.Contains("Stage 2"));
     }
 
     [Fact]

@@ -119,6 +119,7 @@ namespace Player
             }
 
             Engine.Invoke(() => button.onClick.Invoke());
+            Engine.Settle();
             return "";
         }
 

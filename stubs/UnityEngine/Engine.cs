@@ -86,20 +86,27 @@ namespace UnityEngine
             {
                 Send(behaviour, "LateUpdate");
             }
+            DestroyQueued();
+        }
+
+        /// <summary>
+        /// Ends a click as the device ends the frame that handles it, with no time passing: new behaviours start
+        /// and what the click destroyed is gone before the screen is drawn.
+        /// </summary>
+        public static void Settle()
+        {
+            RunStarts();
+            DestroyQueued();
+        }
+
+        private static void DestroyQueued()
+        {
             foreach (var obj in _destroyQueue.ToArray())
             {
                 DestroyNow(obj);
             }
             _destroyQueue.Clear();
             _behaviours.RemoveAll(b => b._destroyed);
-        }
-
-        public static void Pause(bool paused)
-        {
-            foreach (var behaviour in Live())
-            {
-                Send(behaviour, "OnApplicationPause", paused);
-            }
         }
 
         public static void Quit()

@@ -303,8 +303,6 @@ namespace UnityEngine
             set { SetParent(value); }
         }
 
-        public int childCount { get { return _children.Count; } }
-
         public Transform GetChild(int index) { return _children[index]; }
 
         public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }

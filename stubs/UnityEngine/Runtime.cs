@@ -67,7 +67,6 @@ namespace UnityEngine
     {
         public static void Log(object message) { Application.Log(message?.ToString(), "", LogType.Log); }
         public static void LogWarning(object message) { Application.Log(message?.ToString(), Environment.StackTrace, LogType.Warning); }
-        public static void LogError(object message) { Application.Log(message?.ToString(), Environment.StackTrace, LogType.Error); }
 
         public static void LogException(Exception exception)
         {

@@ -77,7 +77,6 @@ namespace UnityEngine.UI
 
     public class RawImage : MaskableGraphic
     {
-        public Texture texture;
     }
 
     public class Button : Behaviour
