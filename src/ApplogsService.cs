@@ -107,5 +107,7 @@ public class ApplogsService : MonoBehaviour
                 Debug.Log(webRequest.downloadHandler.text);
             }
         }
+
+        webRequest.Dispose();
     }
 }

@@ -61,6 +61,7 @@ public class DebugBehaviour : ViewBehaviour
                 var webOperation = (UnityEngine.Networking.UnityWebRequestAsyncOperation) asyncOperation;
 
                 _definitions.LoadFromJSON(definition, webOperation.webRequest.downloadHandler.text);
+                webOperation.webRequest.Dispose();
             };
         }
     }

@@ -468,7 +468,7 @@ public class LevelBehaviour : ViewBehaviour
         // once and nothing is rolled back.
         if (totalDistance == 0)
         {
-            callback();
+            callback?.Invoke();
             return;
         }
 

@@ -155,7 +155,12 @@ public class LevelControllerAuto : LevelController
 
         _levelBehaviour.HidePointsExceptFirst();
 
-        // Assumes at least one segment was built; an empty list throws here.
+        // A saved attempt with no offsets builds no segment, so there is nothing to replay.
+        if (autoTweenShapes.Count == 0)
+        {
+            return;
+        }
+
         var firstShape = autoTweenShapes[0];
         ProcessAutoTweenTo(firstShape);
     }
@@ -248,7 +253,7 @@ public class LevelControllerAuto : LevelController
             {
                 if (_levelBehaviour.CurrentPlayerPoint != null)
                 {
-                    _levelBehaviour.transform.DOKill();
+                    _levelBehaviour.CurrentPlayerPoint.transform.DOKill();
                 }
                 _levelBehaviour.HidePointsExceptFirst();
                 _levelBehaviour.AddController<LevelControllerManualGame>().StartGame();

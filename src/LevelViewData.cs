@@ -50,6 +50,7 @@ public class LevelViewDataPoint
             order = this.order,
             position = this.position,
             endPoint = this.endPoint,
+            skipPoint = this.skipPoint,
             GameObjectInstance = this.GameObjectInstance
         };
     }

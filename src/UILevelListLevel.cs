@@ -182,6 +182,10 @@ public class UILevelListLevel : ViewBehaviour
     
     void RenderLevelThumbnailLineRendererBestScore()
     {
+        foreach (Transform line in Lines)
+        {
+            Destroy(line.gameObject);
+        }
         var model = _model.GameModel.GetLevel(LevelId);
         if (model == null || model.Points.Count == 0)
         {

@@ -156,6 +156,14 @@ public class JobTests
         Assert.Single(Play.Level.PlayerShapes);
         Assert.DoesNotContain("point 1 (790,1210) star", session.Screen());
         Assert.Equal(0.67f, Game.GetLevel(2).Score);
+
+        session = Play.Start("{\"Levels\":[" + Play.L1 + ",{\"Id\":2,\"Score\":0.67,\"Points\":[]}]}");
+        var exceptions = 0;
+        Application.logMessageReceived += (message, stackTrace, type) => exceptions += type == LogType.Exception ? 1 : 0;
+        session.Execute("level 2");
+        session.Execute("wait 1");
+        Assert.Equal(0, exceptions);
+        Assert.IsType<LevelControllerAuto>(Play.Level.GetController());
     }
 
     [Fact]

@@ -82,12 +82,13 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
         private readonly HttpMethod _method;
         private readonly WWWForm _form;
+        private HttpResponseMessage _response;
 
         private UnityWebRequest(string url, HttpMethod method, WWWForm form)
         {
@@ -129,7 +130,7 @@ namespace UnityEngine.Networking
         {
             if (task.IsCompletedSuccessfully)
             {
-                var response = task.Result;
+                var response = _response = task.Result;
                 responseCode = (long)response.StatusCode;
                 downloadHandler.text = response.Content.ReadAsStringAsync().Result;
                 isHttpError = responseCode >= 400;
@@ -141,6 +142,11 @@ namespace UnityEngine.Networking
                 downloadHandler.text = "";
                 error = task.Exception?.GetBaseException().Message ?? "Request aborted";
             }
+        }
+
+        public void Dispose()
+        {
+            _response?.Dispose();
         }
     }
 }
