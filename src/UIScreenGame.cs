@@ -246,10 +246,10 @@ public class UIScreenGame : ViewBehaviour
 			if (ExternalServices.AdMob.InterstitialAdController.IsLoaded)
 			{
 				_lockButton = true;
-				MainApp.Instance.PlayInterstitialVideo("retry", (OnRewardedVideoFinished)((VideoAdStatus e) => {
+				MainApp.Instance.PlayInterstitialVideo("retry", (VideoAdStatus e) => {
 					_lockButton = false;
 					_model.CommandRetryVideoPlayed();
-				}));
+				});
 				return;
 			}
 			

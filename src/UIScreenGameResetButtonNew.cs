@@ -54,7 +54,6 @@ public class UIScreenGameResetButtonNew : ViewBehaviour
 			}
 		}
 		// Return time scales with distance, e.g. value 0.5 returns in 0.15 s.
-		var T = 0.3f * Slider.value;
-		Slider.DOValue(0f, T);
+		Slider.DOValue(0f, 0.3f * Slider.value);
 	}
 }

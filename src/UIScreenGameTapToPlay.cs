@@ -38,10 +38,9 @@ public class UIScreenGameTapToPlay : ViewBehaviour
 
 	private void Refresh()
 	{
-		var t = Icon.transform;
 		// Stops the previous pulse and restores base scale, so repeated refreshes do not stack
 		// pulses or leave the icon scaled.
-		t.DOKill(false);
+		Icon.transform.DOKill(false);
 		Icon.transform.localScale = _baseScale;
 		var level = _model.GameModel.GetLevel(_viewModel.LevelId);
 		_showVideoIcon = false;
