@@ -32,7 +32,7 @@ public class AdMobService : MonoBehaviour
         }
     }
 
-    public System.Action AnyVideoLoded { get; set; }
+    public System.Action AnyVideoLoaded { get; set; }
 
     public bool IsAnyVideoLoaded
     {
@@ -124,7 +124,7 @@ public class AdMobService : MonoBehaviour
     {
         if (_RewardedAdController.IsLoaded || _InterstitialAdController.IsLoaded)
         {
-            AnyVideoLoded?.Invoke();
+            AnyVideoLoaded?.Invoke();
         }
     }
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 [ExecuteInEditMode]
 public class EditorLevelPointBehaviour : LevelPoint
 {
-    private float _baseSscale = 0.05f;
+    private float _baseScale = 0.05f;
     private float _textScale = 1f;
 
     public Material MaterialBase;
@@ -80,7 +80,7 @@ public class EditorLevelPointBehaviour : LevelPoint
 
     private void Invalidate()
     {
-        transform.localScale = Vector3.one * _baseSscale;
+        transform.localScale = Vector3.one * _baseScale;
         GetComponent<MeshRenderer>().material = MaterialBase;
 
         if (_selected)
@@ -109,7 +109,7 @@ public class EditorLevelPointBehaviour : LevelPoint
 
     public void SetBaseScale(float scale)
     {
-        _baseSscale = scale;
+        _baseScale = scale;
         Invalidate();
     }
 

@@ -89,7 +89,7 @@ internal class InterstitialAdController : IInterstitialAdController
     {
         Log("Interstitial.HandleOnAdFailedToLoad");
 
-        DWHEevent("failed", args.Message);
+        DWHEvent("failed", args.Message);
         NextRetry = ServerTime.GetTimestamp() + 60.0;
 
         if (OnVideoEnded != null)
@@ -116,7 +116,7 @@ internal class InterstitialAdController : IInterstitialAdController
 
         }
 
-        DWHEevent("finished");
+        DWHEvent("finished");
 
         if (OnVideoEnded != null)
         {
@@ -154,7 +154,7 @@ internal class InterstitialAdController : IInterstitialAdController
 
             OnVideoEnded = onVideoEnded;
 
-            DWHEevent("request");
+            DWHEvent("request");
 
             if (MainApp.Platform == MainApp.PLATFORM.IOS)
             {
@@ -170,7 +170,7 @@ internal class InterstitialAdController : IInterstitialAdController
         }
     }
 
-    private void DWHEevent(string action, string errorMsg = null)
+    private void DWHEvent(string action, string errorMsg = null)
     {
     }
 

@@ -274,7 +274,7 @@ public class LevelViewData : ScriptableObject
             input.NearpointDiameter = shapeModel.nearpoint_diameter;
             input.NearpointSpeed = shapeModel.nearpoint_speed;
 
-            input.ParseCountourDataJSON(shapeModel.contour_points);
+            input.ParseContourDataJSON(shapeModel.contour_points);
 
             return input;
         }
@@ -282,7 +282,7 @@ public class LevelViewData : ScriptableObject
         return null;
     }
 
-    public void ParseCountourDataJSON(string jsonData)
+    public void ParseContourDataJSON(string jsonData)
     {
         var data = JsonUtility.FromJson<ContourData>(jsonData);
         if (data != null)

@@ -76,7 +76,7 @@ internal class RewardedAdInstance
 
             IsRewarded = false;
 
-            DWHEevent("request");
+            DWHEvent("request");
 
             VideoAd.Show();
         }
@@ -112,7 +112,7 @@ internal class RewardedAdInstance
     {
         Log("RewardedVideo.FailedToLoad." + args.Message);
 
-        DWHEevent("failed", false, args.Message);
+        DWHEvent("failed", false, args.Message);
 
         OnFailed?.Invoke();
 
@@ -138,7 +138,7 @@ internal class RewardedAdInstance
 
         if (IsRewarded && OnRewarded != null)
         {
-            DWHEevent("finished", true);
+            DWHEvent("finished", true);
 
             Log("RewardedVideo.HandleRewardBasedVideoClosed.OnRewarded");
 
@@ -146,7 +146,7 @@ internal class RewardedAdInstance
         }
         else if (OnFailed != null)
         {
-            DWHEevent("finished");
+            DWHEvent("finished");
 
             Log("RewardedVideo.HandleRewardBasedVideoClosed.OnFailed");
 
@@ -171,7 +171,7 @@ internal class RewardedAdInstance
         MainApp.ViewModel.UI.ShowLoading(false);
     }
 
-    private void DWHEevent(string action, bool rewarded = false, string errorMsg = null)
+    private void DWHEvent(string action, bool rewarded = false, string errorMsg = null)
     {
     }
 

@@ -312,6 +312,6 @@ public class UILevelListLevel : ViewBehaviour
         // A tap on a locked level flashes the star and price red.
         TweenFactory.Tint(LockStarImage, Color.red, 0.25f, 2);
         TweenFactory.Tint(LockPrice, LockPrice.color, Color.red, 0.25f, 2);
-        _viewModel.ShowInsuffiecientStarsAnimation();
+        _viewModel.ShowInsufficientStarsAnimation();
     }
 }

@@ -28,7 +28,7 @@ public class UIScreenGameTapToPlay : ViewBehaviour
 		_viewModel.ActionLevelFinished += OnLevelFinished;
 		_viewModel.ActionLevelClosed += OnLevelClosed;
 		_model.OnRetryVideoPlayedChanged += OnRetryVideoPlayedChanged;
-		ExternalServices.AdMob.AnyVideoLoded += OnAnyVideoLoded;
+		ExternalServices.AdMob.AnyVideoLoaded += OnAnyVideoLoaded;
 
 		_baseScale = Icon.transform.localScale;
 		VideoAdIcon.SetActive(false);
@@ -97,7 +97,7 @@ public class UIScreenGameTapToPlay : ViewBehaviour
 	{
 		Refresh();
 	}
-	private void OnAnyVideoLoded()
+	private void OnAnyVideoLoaded()
 	{
 		Refresh();
 	}

@@ -315,13 +315,13 @@ public class JobTests
         var session = Play.Start();
         var json = MainApp.Definitions.Shapes.GetByLevel(3).contour_points;
         var data = ScriptableObject.CreateInstance<LevelViewData>();
-        data.ParseCountourDataJSON(json);
+        data.ParseContourDataJSON(json);
         Assert.Equal(json, data.GetContourDataJSON());
 
         data.GetPoint(1).position = new Vector2Int(300, 800);
         data.SetEndPoint(4);
         var copy = ScriptableObject.CreateInstance<LevelViewData>();
-        copy.ParseCountourDataJSON(data.GetContourDataJSON());
+        copy.ParseContourDataJSON(data.GetContourDataJSON());
         Assert.Equal(new Vector2Int(300, 800), copy.GetPoint(1).position);
         Assert.Equal(4, copy.GetEndPoint().order);
         Assert.True(copy.GetPoint(2).skipPoint);

@@ -231,7 +231,7 @@ public class RulesTests
         var data = ScriptableObject.CreateInstance<LevelViewData>();
         data.Steer = steer;
         // Points 1 and 3 share their coordinates.
-        data.ParseCountourDataJSON("{\"Version\":1,\"Offset\":{\"x\":0,\"y\":0},\"StartPoint\":0,\"EndPoint\":0,"
+        data.ParseContourDataJSON("{\"Version\":1,\"Offset\":{\"x\":0,\"y\":0},\"StartPoint\":0,\"EndPoint\":0,"
             + "\"Points\":[{\"x\":100,\"y\":100},{\"x\":500,\"y\":100},{\"x\":500,\"y\":500},{\"x\":500,\"y\":100}],\"SkipPoints\":[]}");
         var points = data.LevelPoints.ToList();
 

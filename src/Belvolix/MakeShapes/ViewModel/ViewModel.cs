@@ -130,7 +130,7 @@ namespace Belvolix.MakeShapes.ViewModel
 			return manual != null ? manual.LevelProgressData.Score : 0f;
 		}
 
-		public void ShowInsuffiecientStarsAnimation()
+		public void ShowInsufficientStarsAnimation()
 		{
 			var label = UI.TotalStars;
 			label.transform.DOKill();
