@@ -198,13 +198,13 @@ public class LevelBehaviour : ViewBehaviour
             nearpoints = new GameObject("NearpointsContainer").transform;
             nearpoints.transform.SetParent(ContourParent);
 
-            var fireObjectList = new List<GameObject>();
+            var pointObjects = new List<GameObject>();
 
             foreach (var point in LevelViewData.LevelPoints)
             {
                 if (!point.Destroy && !point.skipPoint)
                 {
-                    fireObjectList.Add(point.GameObjectInstance.gameObject);
+                    pointObjects.Add(point.GameObjectInstance.gameObject);
                 }
             }
         }
@@ -476,16 +476,16 @@ public class LevelBehaviour : ViewBehaviour
 
         // Copies of From and To are captured so the tween moves a local value and the shape is
         // redrawn from it on each update.
-        var _from = CurrentPlayerShape.From;
-        var _to = CurrentPlayerShape.To;
-        var currentDistance = Vector3.Distance(_from, _to);
+        var from = CurrentPlayerShape.From;
+        var to = CurrentPlayerShape.To;
+        var currentDistance = Vector3.Distance(from, to);
 
         // Animates the segment's end back toward its start; the duration is this segment's share
         // of half a second. For example, a 2-unit segment of a 10-unit total takes 2 / 10 * 0.5 =
         // 0.1 s, so a full rollback always lasts about 0.5 s.
-        DOTween.To(() => _to, x => _to = x, _from, currentDistance / totalDistance * .5f).SetEase(Ease.Linear).OnUpdate(() =>
+        DOTween.To(() => to, x => to = x, from, currentDistance / totalDistance * .5f).SetEase(Ease.Linear).OnUpdate(() =>
         {
-            DrawShape(CurrentPlayerShape, _from, _to);
+            DrawShape(CurrentPlayerShape, from, to);
 
         }).OnComplete(() =>
         {

@@ -94,10 +94,10 @@ public class UIScreenGameScore : ViewBehaviour
 
 		int gindex = def.GetGoalIndexForScore(_scorePrev);
 		int gcurrent = def.GetGoalIndexForScore(score);
-		var stars = _model.GameModel.GetLevel(_viewModel.LevelId);
+		var level = _model.GameModel.GetLevel(_viewModel.LevelId);
 		// Shown stars never drop below the best recorded for the level, even when the current run
 		// scores lower.
-		int gFinal = Mathf.Max(stars == null ? 0 : stars.GetStars(), gcurrent);
+		int gFinal = Mathf.Max(level == null ? 0 : level.GetStars(), gcurrent);
 
 		Star1.gameObject.SetActive(false);
 		Star2.gameObject.SetActive(false);

@@ -51,16 +51,16 @@ public class UIScreenMain : ViewBehaviour
 	{
 		if (_viewModel.PendingVisualLevelUnlocks.Count > 0)
 		{
-			var lvList = LevelsList.GetLevel(_viewModel.PendingVisualLevelUnlocks[0]);
+			var level = LevelsList.GetLevel(_viewModel.PendingVisualLevelUnlocks[0]);
 			_viewModel.PendingVisualLevelUnlocks.RemoveAt(0);
 
-			if (lvList == null)
+			if (level == null)
 			{
 				ShowUnlockLevelsAnim();
 				return;
 			}
 
-			lvList.DrawUnlockAnimation(ShowUnlockLevelsAnim);
+			level.DrawUnlockAnimation(ShowUnlockLevelsAnim);
 		}
 	}
 }
