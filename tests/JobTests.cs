@@ -12,7 +12,7 @@ using State = LevelControllerManual.LevelStateEnum;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job (DESIGN.md J1..J13): the game started as the Player starts it, driven by the commands a person types.
+/// One test a job: the game started as the Player starts it, driven by the commands a person types.
 /// </summary>
 public class JobTests
 {
@@ -22,7 +22,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J1_ListShowsStagesAndLevelsByProgress()
+    public void ListShowsStagesAndLevelsByProgress()
     {
         var session = Play.Start(Play.Level1Done);
         Assert.DoesNotContain("VideoAdIcon", session.Screen());
@@ -39,7 +39,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J2_LockedLevelRefusesAndFirstEntryShowsInterstitial()
+    public void LockedLevelRefusesAndFirstEntryShowsInterstitial()
     {
         var session = Play.Start();
         session.Execute("wait 0.1");
@@ -60,7 +60,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J3_RunWithHitAndMissSavesScoreWithPoints()
+    public void RunWithHitAndMissSavesScoreWithPoints()
     {
         var session = Play.Start(Play.Level1Done);
         session.Execute("level 2");
@@ -86,7 +86,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J4_TutorialMissIsNotCounted()
+    public void TutorialMissIsNotCounted()
     {
         var session = Play.Start();
         session.Execute("level 1");
@@ -110,7 +110,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J5_RunBelowGoalRollsBackThenRetryAndAdForRetry()
+    public void RunBelowGoalRollsBackThenRetryAndAdForRetry()
     {
         var session = Play.Start("{\"Levels\":[" + Play.L1 + "],\"RetryUsed\":2,\"LastLevelPlayed\":2}");
         session.Execute("level 2");
@@ -141,7 +141,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J6_ReplayLoopsWithCoinsAndTapStartsCleanAttempt()
+    public void ReplayLoopsWithCoinsAndTapStartsCleanAttempt()
     {
         var session = Play.Start("{\"Levels\":[" + Play.L1 + ",{\"Id\":2,\"Score\":0.67,\"Points\":[{\"x\":0,\"y\":0},{\"x\":40,\"y\":-30},{\"x\":0,\"y\":0}]}]}");
         session.Execute("level 2");
@@ -167,7 +167,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J7_ResetEndsRunAndSlideForcesRollback()
+    public void ResetEndsRunAndSlideForcesRollback()
     {
         var session = Play.Start(Play.Level1Done);
         session.Execute("level 2");
@@ -191,7 +191,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J8_HomeShowsPendingUnlockThenAnimatesIt()
+    public void HomeShowsPendingUnlockThenAnimatesIt()
     {
         var session = Play.Start(Play.Level1Done);
         session.Execute("level 2");
@@ -216,7 +216,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J9_ProgressRestoredAfterQuit()
+    public void ProgressRestoredAfterQuit()
     {
         var session = Play.Start();
         var folder = Application.persistentDataPath;
@@ -235,7 +235,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10_DebugPanelResetDeletesSave()
+    public void DebugPanelResetDeletesSave()
     {
         var session = Play.Start(Play.Level1Done);
         var save = Path.Combine(Application.persistentDataPath, "save_v1.dat");
@@ -255,7 +255,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_AdsLoadShowRewardAndBanner()
+    public void AdsLoadShowRewardAndBanner()
     {
         var session = Play.Start();
         var ads = ExternalServices.AdMob;
@@ -283,7 +283,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task J12_ExceptionPostedToApplogs()
+    public async Task ExceptionPostedToApplogs()
     {
         var session = Play.Start();
         using var listener = new HttpListener();
@@ -310,7 +310,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J13_ContourRoundTripAndEditorPlayTest()
+    public void ContourRoundTripAndEditorPlayTest()
     {
         var session = Play.Start();
         var json = MainApp.Definitions.Shapes.GetByLevel(3).contour_points;

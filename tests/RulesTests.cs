@@ -7,7 +7,7 @@ using Belvolix.Model.Data;
 using UnityEngine;
 using Xunit;
 
-// The rules the jobs rest on (DESIGN.md "Game rules"), checked on the model and LevelViewData as
+// The rules the jobs rest on, checked on the model and LevelViewData as
 // the program builds them; the skip point is checked in the running game.
 public class RulesTests
 {
